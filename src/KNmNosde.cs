@@ -558,7 +558,8 @@ namespace Business
             g_valueB = valueB;
             var cliente = new ServiceWrapper<ServiceReference.IBusinessService>(valueA, valueB);
             ServiceReference.IBusinessService vqProxy = cliente.Channel;
-            // The previous channel is replaced by the new one without being closed here.
+            // The previous channel, often faulted by then, is aborted and replaced by the new one.
+            (com as IClientChannel)?.Abort();
             com = vqProxy;
         }
 
