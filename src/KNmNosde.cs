@@ -27,8 +27,8 @@ namespace Business
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_machine;
+        private string g_database;
 
         #region  Implementación de Midas.IAppServer
 
@@ -538,7 +538,7 @@ namespace Business
         void InicializaServer()
         {
             // Carga los parametros del WCF
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_machine, g_database);
             // The service contract requires a session, so a fresh channel starts with no login.
             // The login stored from the last ProgramLogin call is therefore replayed here.
             // Set_Appserver and ProgramLogin must both have run before this, or the stored values
@@ -554,8 +554,8 @@ namespace Business
         {
             // The values are stored so that InicializaServer can build the channel again after the
             // connection drops.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_machine = valueA;
+            g_database = valueB;
             var cliente = new ServiceWrapper<ServiceReference.IBusinessService>(valueA, valueB);
             ServiceReference.IBusinessService vqProxy = cliente.Channel;
             // The previous channel, often faulted by then, is aborted and replaced by the new one.
