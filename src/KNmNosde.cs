@@ -23,7 +23,7 @@ namespace Business
         /// timeout is treated as an expired session.
         /// </summary>
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private ServiceReference.IBusinessService com;
+        private ServiceReference.IBusinessService proxy;
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
@@ -40,7 +40,7 @@ namespace Business
         {
             try
             {
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = proxy.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // The method returns a VARIANT, so a null result is sent back as DBNull, which the
                 // COM caller sees as Null.
                 return (result == null) ? DBNull.Value : result;        // Control de valores nulos en variant
@@ -52,7 +52,7 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = proxy.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (result == null)
                     ? DBNull.Value
                     : result; // Control de valores nulos en variant y reintento en WCF
@@ -60,7 +60,7 @@ namespace Business
             catch (TimeoutException)
             {
                 InicializaServer();
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = proxy.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (result == null)
                     ? DBNull.Value
                     : result; // Control de valores nulos en variant y reintento en WCF
@@ -96,7 +96,7 @@ namespace Business
 
             try
             {
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
+                var result = proxy.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
                 // The caller's Params is always reset to an empty string. Values the service
                 // returns through vValuesParameters are not copied back.
                 Params = "";
@@ -109,14 +109,14 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
+                var result = proxy.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
+                var result = proxy.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vValuesParameters, ref OwnerData);
                 Params = "";
                 return result;
             }
@@ -141,7 +141,7 @@ namespace Business
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, vValuesParameters);
+                return proxy.AS_DataRequest(ProviderName, vValuesParameters);
             }
 
             catch (FaultException ex)
@@ -151,7 +151,7 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, vValuesParameters);
+                return proxy.AS_DataRequest(ProviderName, vValuesParameters);
             }
             catch (TimeoutException e)
             {
@@ -168,7 +168,7 @@ namespace Business
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return proxy.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -177,7 +177,7 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return proxy.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -194,7 +194,7 @@ namespace Business
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return proxy.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -203,7 +203,7 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return proxy.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -220,7 +220,7 @@ namespace Business
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType,ref OwnerData);
+                return proxy.AS_RowRequest(ProviderName, Row, RequestType,ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -229,7 +229,7 @@ namespace Business
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return proxy.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -248,7 +248,7 @@ namespace Business
             // connection, is raised as a COMException.
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                proxy.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -284,7 +284,7 @@ namespace Business
                 // COMException.
                 var vParams = (object[]) p_data_in;
                 object[] oData;
-                var result = com.ProgramLogin(vParams, out oData, out p_txtError);
+                var result = proxy.ProgramLogin(vParams, out oData, out p_txtError);
                 p_data_out = oData;
 
                 return result;
@@ -332,7 +332,7 @@ namespace Business
             try
             {
                 object[] oData;
-                var result = com.Generic(vValuesParameters, out oData);
+                var result = proxy.Generic(vValuesParameters, out oData);
                 pDataOUT = oData;
 
                 return result;
@@ -360,7 +360,7 @@ namespace Business
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return proxy.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -385,7 +385,7 @@ namespace Business
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                proxy.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -412,7 +412,7 @@ namespace Business
             {
                 var vArrPrograma = (object[])pArrPrograma;
                 object[] oData;
-                com.BuscarPathProgramaArreglo(vArrPrograma, pStParams, pStTipUsua, pStCodUsua, out oData);
+                proxy.BuscarPathProgramaArreglo(vArrPrograma, pStParams, pStTipUsua, pStCodUsua, out oData);
                 pDataOUT = oData;
             }
             catch (FaultException ex)
@@ -439,7 +439,7 @@ namespace Business
             try
             {
                 var pDataIn = (object[])pDataIN;
-                var result = com.GenerarRMT(pDataIn);
+                var result = proxy.GenerarRMT(pDataIn);
                 return result;
             }
             catch (FaultException ex)
@@ -466,7 +466,7 @@ namespace Business
             try
             {
                 var pDataIn = (object[]) pDataIN;
-                com.AsignaEmpresa(pDataIn);
+                proxy.AsignaEmpresa(pDataIn);
             }
             catch (FaultException ex)
             {
@@ -494,7 +494,7 @@ namespace Business
                 var vValuesParameters = (object[])pDataIN;
 
                 object[] oData;
-                var result = com.EjecutarSQL(vValuesParameters, out oData, out pStError);
+                var result = proxy.EjecutarSQL(vValuesParameters, out oData, out pStError);
                 pDataOUT = oData;
 
                 return result;
@@ -509,7 +509,7 @@ namespace Business
                 var vValuesParameters = (object[])pDataIN;
 
                 object[] oData;
-                var result = com.EjecutarSQL(vValuesParameters, out oData, out pStError);
+                var result = proxy.EjecutarSQL(vValuesParameters, out oData, out pStError);
                 pDataOUT = oData;
 
                 return result;
@@ -520,7 +520,7 @@ namespace Business
                 var vValuesParameters = (object[])pDataIN;
 
                 object[] oData;
-                var result = com.EjecutarSQL(vValuesParameters, out oData, out pStError);
+                var result = proxy.EjecutarSQL(vValuesParameters, out oData, out pStError);
                 pDataOUT = oData;
 
                 return result;
@@ -559,8 +559,8 @@ namespace Business
             var cliente = new ServiceWrapper<ServiceReference.IBusinessService>(valueA, valueB);
             ServiceReference.IBusinessService vqProxy = cliente.Channel;
             // The previous channel, often faulted by then, is aborted and replaced by the new one.
-            (com as IClientChannel)?.Abort();
-            com = vqProxy;
+            (proxy as IClientChannel)?.Abort();
+            proxy = vqProxy;
         }
 
         void OnChannelFaulted(Object sender, EventArgs e)
@@ -573,9 +573,9 @@ namespace Business
         /// </summary>
         public void Dispose()
         {
-            if (com != null)
+            if (proxy != null)
             {
-                var channel = (com as System.ServiceModel.IClientChannel);
+                var channel = (proxy as System.ServiceModel.IClientChannel);
                 if (channel.State == System.ServiceModel.CommunicationState.Faulted)
                     channel.Abort();
                 else
