@@ -438,9 +438,7 @@ namespace Business
         {
             try
             {
-                var pDataIn = (object[])pDataIN;
-                var result = proxy.GenerarRMT(pDataIn);
-                return result;
+                return proxy.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -465,8 +463,7 @@ namespace Business
         {
             try
             {
-                var pDataIn = (object[]) pDataIN;
-                proxy.AsignaEmpresa(pDataIn);
+                proxy.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -556,11 +553,10 @@ namespace Business
             // connection drops.
             g_machine = valueA;
             g_database = valueB;
-            var cliente = new ServiceWrapper<ServiceReference.IBusinessService>(valueA, valueB);
-            ServiceReference.IBusinessService vqProxy = cliente.Channel;
+            var channel = new ServiceWrapper<ServiceReference.IBusinessService>(valueA, valueB).Channel;
             // The previous channel, often faulted by then, is aborted and replaced by the new one.
             (proxy as IClientChannel)?.Abort();
-            proxy = vqProxy;
+            proxy = channel;
         }
 
         void OnChannelFaulted(Object sender, EventArgs e)
@@ -575,8 +571,8 @@ namespace Business
         {
             if (proxy != null)
             {
-                var channel = (proxy as System.ServiceModel.IClientChannel);
-                if (channel.State == System.ServiceModel.CommunicationState.Faulted)
+                var channel = proxy as IClientChannel;
+                if (channel.State == CommunicationState.Faulted)
                     channel.Abort();
                 else
                     channel.Close();
