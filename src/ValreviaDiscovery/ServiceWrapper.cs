@@ -3,9 +3,8 @@ using System.ServiceModel;
 namespace ValreviaDiscovery
 {
     /// <summary>
-    /// Opens a session channel to the business service. machine is the machine where the service is
-    /// installed (a host name, with ":port" where the port is not the default) and database the
-    /// processes database, which names the service's address on that machine.
+    /// Opens a session channel to the business service, installed on machine (a host name, with
+    /// ":port" where the port is not the default) at the address that names the processes database.
     /// </summary>
     public class ServiceWrapper<T>
     {
